@@ -61,7 +61,7 @@ namespace Karty_porozumění
         /// <summary>
         /// Package metadata, index-aligned with balicky, which holds the archive paths.
         /// </summary>
-        public static ObservableCollectionEx<PackageInfo> balicky1 = new ObservableCollectionEx<PackageInfo>(new List<PackageInfo>());
+        public static ObservableCollectionEx<info> balicky1 = new ObservableCollectionEx<info>(new List<info>());
         Thread thr = new Thread(LoadPackages);
         public static List<string> balicky = new List<string>();
         public static string dir = Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData)+@"\Knihovna harmonie\";
@@ -89,6 +89,10 @@ namespace Karty_porozumění
             balicky.Clear();
             balicky1.Clear();
             string dir = Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + @"\Karty porozumění\";
+            if (!Directory.Exists(App.dir + @"packages"))
+            {
+                Directory.CreateDirectory(App.dir + @"packages");
+            }
             if (Directory.Exists(dir + @"packages"))
             {
                 
@@ -101,10 +105,6 @@ namespace Karty_porozumění
                 }
                 }
             
-            if (!Directory.Exists(App.dir + @"packages"))
-            {
-                Directory.CreateDirectory(App.dir + @"packages");
-            }
             DirectoryInfo di = new DirectoryInfo(App.dir + @"packages");
             foreach (var file in di.GetFiles().Where(s => s.Name.EndsWith(".eva")))
             {
@@ -119,7 +119,7 @@ namespace Karty_porozumění
                 // aligned and bound lists see the add on the UI thread.
                 Current.Dispatcher.Invoke(((Action)(() =>
                 {
-                    PackageInfo inf=SerializeHelper.DeserializeXML<PackageInfo>(File.ReadAllText(App.dir + @"info.xml"));
+                    info inf=SerializeHelper.DeserializeXML<info>(File.ReadAllText(App.dir + @"info.xml"));
                     balicky1.Add(inf);
                     balicky.Add(file.FullName);
                 })));

@@ -33,7 +33,7 @@ namespace Karty_porozumění
         /// page.
         /// </summary>
         int index = App.indexcard;
-        List<CardData> cards = new List<CardData>();
+        List<card> cards = new List<card>();
 
         public losovani()
         {
@@ -64,7 +64,7 @@ namespace Karty_porozumění
 
         private void LoadPackage()
         {
-            PackageInfo informace = App.balicky1[index];
+            info informace = App.balicky1[index];
             Random r = new Random();
             List<int> rndi = new List<int>();
             // Draws App.cards distinct indexes; requires 0 <= App.cards <= informace.Count, or the
@@ -94,7 +94,7 @@ namespace Karty_porozumění
             {
                 foreach (int i in rndi)
                 {
-                    CardData car = SerializeHelper.DeserializeXML<CardData>(File.ReadAllText(App.dir + i + ".xml"));
+                    card car = SerializeHelper.DeserializeXML<card>(File.ReadAllText(App.dir + i + ".xml"));
                     cards.Add(car);
                     File.Delete(App.dir + i + ".xml");
                 }
@@ -116,7 +116,7 @@ namespace Karty_porozumění
         void generate()
         {
             int i = 0; 
-            foreach (CardData s in cards)
+            foreach (card s in cards)
             {
                 cardobj img = new cardobj()
                 {

@@ -29,7 +29,7 @@ namespace Karty_porozumění
         
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
-            framemain.NavigationService.Navigate(new Uri("knihovna.xaml", UriKind.Relative));
+            framemain.NavigationService.Navigate(new Uri("LibraryPage.xaml", UriKind.Relative));
             hide_oapp();
             hide_napo();
             hide_cardsel();
@@ -164,9 +164,9 @@ namespace Karty_porozumění
 
         private void framemain_Navigated(object sender, NavigationEventArgs e)
         {
-            if (framemain.Content.ToString().Contains("knihovna"))
+            if (framemain.Content.ToString().Contains("LibraryPage"))
             {
-                (framemain.Content as knihovna).showcards += page_showcards;
+                (framemain.Content as LibraryPage).showcards += page_showcards;
             }
         }
 
