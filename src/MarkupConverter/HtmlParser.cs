@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace MarkupConverter
 {
@@ -34,7 +35,13 @@ namespace MarkupConverter
             for (lexer.Next(); lexer.TokenType != HtmlTokenType.EOF; lexer.Next())
             {
                 HtmlNode current = open[open.Count - 1];
-                if (lexer.TokenType == HtmlTokenType.Text)
+                HtmlNode last = current.Children.LastOrDefault();
+                if (lexer.TokenType == HtmlTokenType.Text && last != null && last.Name == null)
+                {
+                    // Text split by a comment or a stray tag stays one text.
+                    last.Text += lexer.Value;
+                }
+                else if (lexer.TokenType == HtmlTokenType.Text)
                 {
                     current.Children.Add(new HtmlNode { Text = lexer.Value });
                 }
