@@ -95,7 +95,7 @@ namespace MarkupConverter
                     container.Add(block);
                     paragraph = null;
                 }
-                else if (node.Name != null || paragraph != null || node.Text.Any(c => c > ' '))
+                else if (paragraph != null || IsContent(node))
                 {
                     if (paragraph == null)
                     {
@@ -114,7 +114,7 @@ namespace MarkupConverter
             XElement list = Styled(new XElement(Xaml + "List", new XAttribute("MarkerStyle", node.Name == "ol" ? "Decimal" : "Disc")), node);
             foreach (HtmlNode child in Content(node))
             {
-                if (child.Name != null || child.Text.Any(c => c > ' '))
+                if (IsContent(child))
                 {
                     XElement item = new XElement(Xaml + "ListItem");
                     list.Add(item);
@@ -129,6 +129,14 @@ namespace MarkupConverter
                 }
             }
             return list;
+        }
+
+        /// <summary>
+        /// An element, or text that is more than white space.
+        /// </summary>
+        private static bool IsContent(HtmlNode node)
+        {
+            return node.Name != null || node.Text.Any(c => c > ' ');
         }
 
         private static void AddInlines(XElement parent, HtmlNode node)
