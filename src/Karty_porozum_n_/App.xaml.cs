@@ -75,8 +75,8 @@ namespace Karty_porozumění
         /// </summary>
         public static int cards = -1;
         /// <summary>
-        /// Set after finished is raised, so pages loaded later can check it instead of waiting for
-        /// the event.
+        /// Set before finished is raised and cleared by reload, so pages loaded later can check it
+        /// instead of waiting for the event.
         /// </summary>
         public static bool finishedb = false;
         
@@ -128,8 +128,8 @@ namespace Karty_porozumění
             // Raised on the worker thread, so subscribers must marshal to the UI themselves.
             // Startup subscribes App_finished before the first load, so the event has a handler
             // here.
-            finished(null,null);
             finishedb = true;
+            finished(null,null);
         }
 
         private static void App_finished(object sender, EventArgs e)
@@ -163,6 +163,7 @@ namespace Karty_porozumění
 
         public static void reload()
         {
+            finishedb = false;
             // Uses a fresh Thread, because a Thread object cannot be started twice.
             Thread thr = new Thread(LoadPackages);
             thr.Start();

@@ -37,6 +37,11 @@ namespace Karty_porozumění
             }
         }
 
+        private void Page_Unloaded(object sender, RoutedEventArgs e)
+        {
+            App.finished -= App_finished;
+        }
+
         /// <summary>
         /// finished is raised on the loader thread, so the overlay change is marshalled to the UI
         /// dispatcher.

@@ -192,7 +192,7 @@ namespace Karty_porozumění
                 byte[] buffer = null;
                 if (Background != null)
                 {
-                    buffer = File.ReadAllBytes(Background.UriSource.OriginalString);
+                    buffer = Background.UriSource != null ? File.ReadAllBytes(Background.UriSource.OriginalString) : ((MemoryStream)Background.StreamSource).ToArray();
                 }
                 return buffer;
             }
@@ -220,7 +220,7 @@ namespace Karty_porozumění
                 byte[] buffer = null;
                 if (Cover != null)
                 {
-                    buffer = File.ReadAllBytes(Cover.UriSource.OriginalString);
+                    buffer = Cover.UriSource != null ? File.ReadAllBytes(Cover.UriSource.OriginalString) : ((MemoryStream)Cover.StreamSource).ToArray();
                 }
                 return buffer;
             }
@@ -251,7 +251,7 @@ namespace Karty_porozumění
                 byte[] buffer = null;
                 if (Image != null)
                 {
-                    buffer = File.ReadAllBytes(Image.UriSource.OriginalString);
+                    buffer = Image.UriSource != null ? File.ReadAllBytes(Image.UriSource.OriginalString) : ((MemoryStream)Image.StreamSource).ToArray();
                 }
                 return buffer;
             }
