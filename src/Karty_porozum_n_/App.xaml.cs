@@ -64,7 +64,7 @@ namespace Karty_porozumění
         public static ObservableCollectionEx<info> balicky1 = new ObservableCollectionEx<info>(new List<info>());
         Thread thr = new Thread(LoadPackages);
         public static List<string> balicky = new List<string>();
-        public static string dir = Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData)+@"\Knihovna harmonie\";
+        public static string dir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData)+@"\Knihovna harmonie\";
         /// <summary>
         /// Index of the chosen package in balicky1 and balicky; -1 until one is picked.
         /// </summary>
@@ -88,7 +88,7 @@ namespace Karty_porozumění
         {
             balicky.Clear();
             balicky1.Clear();
-            string dir = Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + @"\Karty porozumění\";
+            string dir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\Karty porozumění\";
             if (!Directory.Exists(App.dir + @"packages"))
             {
                 Directory.CreateDirectory(App.dir + @"packages");
@@ -117,12 +117,12 @@ namespace Karty_porozumění
                 }
                 // Both lists are appended inside one synchronous Invoke, so their indexes stay
                 // aligned and bound lists see the add on the UI thread.
-                Current.Dispatcher.Invoke(((Action)(() =>
+                Current.Dispatcher.Invoke(() =>
                 {
                     info inf=SerializeHelper.DeserializeXML<info>(File.ReadAllText(App.dir + @"info.xml"));
                     balicky1.Add(inf);
                     balicky.Add(file.FullName);
-                })));
+                });
                 File.Delete(App.dir + @"info.xml");
             }
             // Raised on the worker thread, so subscribers must marshal to the UI themselves.

@@ -48,10 +48,10 @@ namespace Karty_porozumění
         /// </summary>
         private void App_finished(object sender, EventArgs e)
         {
-            Application.Current.Dispatcher.Invoke(((Action)(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 load.Visibility = Visibility.Collapsed;
-            })));
+            });
         }
 
         private void dataitems_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -90,7 +90,7 @@ namespace Karty_porozumění
             }
             // Cards are deserialized on the UI thread in draw order, and each temporary file is
             // deleted after reading.
-            Application.Current.Dispatcher.Invoke(((Action)(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 foreach (int i in rndi)
                 {
@@ -104,7 +104,7 @@ namespace Karty_porozumění
                 // Called directly so generate runs once loading is done, while one is still true.
                 sb1_Completed(null, null);
 
-            })));
+            });
         }
 
         private void img_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)

@@ -204,7 +204,7 @@ namespace Karty_porozumění
                 }
                 else
                 {
-                    Background = Karty_porozumění.ByteImageConverter.ByteToImage(value);
+                    Background = ByteImageConverter.ByteToImage(value);
                 }
             }
         }
@@ -232,7 +232,7 @@ namespace Karty_porozumění
                 }
                 else
                 {
-                    Cover = Karty_porozumění.ByteImageConverter.ByteToImage(value);
+                    Cover = ByteImageConverter.ByteToImage(value);
                 }
             }
         }
@@ -263,7 +263,7 @@ namespace Karty_porozumění
                 }
                 else
                 {
-                    Image = Karty_porozumění.ByteImageConverter.ByteToImage(value);
+                    Image = ByteImageConverter.ByteToImage(value);
                 }
             }
         }

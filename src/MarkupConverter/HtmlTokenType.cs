@@ -1,6 +1,6 @@
 namespace MarkupConverter
 {
-    internal enum HtmlTokenType : int
+    internal enum HtmlTokenType
     {
         OpeningTagStart, //  <NAME
         ClosingTagStart, //  </NAME
