@@ -61,14 +61,14 @@ namespace Karty_porozumění
         /// <summary>
         /// Package metadata, index-aligned with balicky, which holds the archive paths.
         /// </summary>
-        public static ObservableCollectionEx<info> balicky1 = new ObservableCollectionEx<info>(new List<info>());
+        public static ObservableCollectionEx<info> balickyinfo = new ObservableCollectionEx<info>(new List<info>());
         Thread thr = new Thread(LoadPackages);
         public static List<string> balicky = new List<string>();
         public static string dir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData)+@"\Knihovna harmonie\";
         /// <summary>
-        /// Index of the chosen package in balicky1 and balicky; -1 until one is picked.
+        /// Index of the chosen package in balickyinfo and balicky; -1 until one is picked.
         /// </summary>
-        public static int indexcard = -1;
+        public static int indexbalicku = -1;
         /// <summary>
         /// Number of cards to draw. Three are spread over the table's columns; any other count goes
         /// in the middle column.
@@ -87,16 +87,16 @@ namespace Karty_porozumění
         public static void LoadPackages()
         {
             balicky.Clear();
-            balicky1.Clear();
-            string dir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\Karty porozumění\";
+            balickyinfo.Clear();
+            string olddir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\Karty porozumění\";
             if (!Directory.Exists(App.dir + @"packages"))
             {
                 Directory.CreateDirectory(App.dir + @"packages");
             }
-            if (Directory.Exists(dir + @"packages"))
+            if (Directory.Exists(olddir + @"packages"))
             {
                 
-                DirectoryInfo d = new DirectoryInfo(dir+@"packages");
+                DirectoryInfo d = new DirectoryInfo(olddir+@"packages");
                 foreach (var file in d.GetFiles().Where(s=>s.Name.EndsWith(".eva")))
                 {
                     // FileInfo.MoveTo throws if a file with the same name already exists in the
@@ -120,7 +120,7 @@ namespace Karty_porozumění
                 Current.Dispatcher.Invoke(() =>
                 {
                     info inf=SerializeHelper.DeserializeXML<info>(File.ReadAllText(App.dir + @"info.xml"));
-                    balicky1.Add(inf);
+                    balickyinfo.Add(inf);
                     balicky.Add(file.FullName);
                 });
                 File.Delete(App.dir + @"info.xml");

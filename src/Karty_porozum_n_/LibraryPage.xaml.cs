@@ -29,7 +29,7 @@ namespace Karty_porozumění
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
             
-                dataitems.ItemsSource = App.balicky1;
+                dataitems.ItemsSource = App.balickyinfo;
             App.finished += App_finished;
             if(!App.finishedb)
             {
@@ -58,7 +58,7 @@ namespace Karty_porozumění
         {
             if (dataitems.SelectedIndex != -1)
             {
-                App.indexcard = dataitems.SelectedIndex;
+                App.indexbalicku = dataitems.SelectedIndex;
                 // Resetting the selection lets the same package be picked again. The nested
                 // SelectionChanged sees -1 and does nothing.
                 dataitems.SelectedIndex = -1;

@@ -29,10 +29,10 @@ namespace Karty_porozumění
             public string Text { get; set; }
         }
         /// <summary>
-        /// Captured when the page is created, so later changes to App.indexcard don't affect this
+        /// Captured when the page is created, so later changes to App.indexbalicku don't affect this
         /// page.
         /// </summary>
-        int index = App.indexcard;
+        int index = App.indexbalicku;
         List<card> cards = new List<card>();
 
         public losovani()
@@ -64,7 +64,7 @@ namespace Karty_porozumění
 
         private void LoadPackage()
         {
-            info informace = App.balicky1[index];
+            info informace = App.balickyinfo[index];
             Random r = new Random();
             List<int> rndi = new List<int>();
             // Draws App.cards distinct indexes; requires 0 <= App.cards <= informace.Count, or the
@@ -109,7 +109,7 @@ namespace Karty_porozumění
 
         private void img_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-                rotation((Image)sender);
+                rotationout((Image)sender);
 
         }
 
@@ -152,7 +152,7 @@ namespace Karty_porozumění
                 }
                 dataitems.Children.Add(img);
                 // Each card flips in by animating ScaleX from 0 to 1 over 200 ms.
-                rotation1(img);
+                rotationin(img);
                 
             }
         }
@@ -200,7 +200,7 @@ namespace Karty_porozumění
         /// Flip-out, ScaleX from 1 to 0 over 200 ms. Children[1] in the path is the ScaleTransform
         /// added here, so the order of the group matters.
         /// </summary>
-        public void rotation(UIElement obj)
+        public void rotationout(UIElement obj)
         {
             TransformGroup trans = new TransformGroup();
             trans.Children.Add(new RotateTransform() { Angle = 0 });
@@ -222,7 +222,7 @@ namespace Karty_porozumění
             
         }
 
-        public void rotation1(UIElement obj)
+        public void rotationin(UIElement obj)
         {
             TransformGroup trans = new TransformGroup();
             trans.Children.Add(new RotateTransform() { Angle = 0 });

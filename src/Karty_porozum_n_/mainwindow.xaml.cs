@@ -64,7 +64,7 @@ namespace Karty_porozumění
             if (oaplikaci.Visibility == System.Windows.Visibility.Visible)
             {
                 var sb = App.animatefade(oaplikaci, 0, 1);
-                sb.Completed += sb_Completed;
+                sb.Completed += oapp_Completed;
                 sb.Begin();
             }
         }
@@ -79,7 +79,7 @@ namespace Karty_porozumění
             }
         }
 
-        void sb_Completed(object sender, EventArgs e)
+        void oapp_Completed(object sender, EventArgs e)
         {
             oaplikaci.Visibility = System.Windows.Visibility.Collapsed;
         }
@@ -89,7 +89,7 @@ namespace Karty_porozumění
             if (napoveda.Visibility == System.Windows.Visibility.Visible)
             {
                 var sb = App.animatefade(napoveda, 0, 1);
-                sb.Completed += sb_Completed1;
+                sb.Completed += napo_Completed;
                 sb.Begin();
             }
         }
@@ -104,7 +104,7 @@ namespace Karty_porozumění
             }
         }
 
-        void sb_Completed1(object sender, EventArgs e)
+        void napo_Completed(object sender, EventArgs e)
         {
             napoveda.Visibility = System.Windows.Visibility.Collapsed;
         }
@@ -136,7 +136,7 @@ namespace Karty_porozumění
             framemain.NavigationService.Navigate(new Uri("losovani.xaml", UriKind.Relative));
         }
 
-        void sb_Completed2(object sender, EventArgs e)
+        void cardsel_Completed(object sender, EventArgs e)
         {
             cardselect.Visibility = System.Windows.Visibility.Collapsed;
         }
@@ -146,7 +146,7 @@ namespace Karty_porozumění
             var ans = MessageBox.Show("Tímto tlačítkem vymažete celou sadu karet z knihovny." + Environment.NewLine + "Opravdu to chcete udělat?", "Smazat sadu?", MessageBoxButton.YesNo, MessageBoxImage.Question);
             if (ans == MessageBoxResult.Yes)
             {
-                File.Delete(App.balicky[App.indexcard]);
+                File.Delete(App.balicky[App.indexbalicku]);
                 hide_cardsel();
                 App.reload();
             }
@@ -157,7 +157,7 @@ namespace Karty_porozumění
             if (cardselect.Visibility == System.Windows.Visibility.Visible)
             {
                 var sb = App.animatefade(cardselect, 0, 1);
-                sb.Completed += sb_Completed2;
+                sb.Completed += cardsel_Completed;
                 sb.Begin();
             }
         }
